@@ -12,7 +12,6 @@ using Models.Messages.Game.GamePlay.Livings.Creatures.Movement;
 using Models.Messages.Game.GamePlay.Livings.Creatures.Spawn;
 using Models.World.Maps.Events;
 using System;
-using Constants;
 using Models.World.Livings.Stats.ValueTypes;
 
 namespace Networking.Game
