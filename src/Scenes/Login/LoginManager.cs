@@ -113,17 +113,17 @@ namespace Scenes.Login
 
         public void BadCredentials()
         {
-            
+            Debug.Log("Bad credentials");
         }
 
         public void BannedAccount()
         {
-            
+            Debug.Log("Banned account");
         }
 
         public void LoginOk()
         {
-            
+            Debug.Log("Login ok");
         }
     }
 }

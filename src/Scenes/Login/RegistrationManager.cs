@@ -105,13 +105,12 @@ namespace Scenes.Login
 
         private void Register()
         {
-            // The password is checked for non-empty twice, and password2Text is only checked for
-            // non-empty; it is never compared with the password.
+            // The confirmation must equal the password.
             if (loginText.text.Length > 0 &&
                 usernameText.text.Length > 0 &&
                 passwordText.text.Length > 0 &&
                 password2Text.text.Length > 0 &&
-                passwordText.text.Length > 0 &&
+                passwordText.text == password2Text.text &&
                 emailText.text.Length > 0 &&
                 conditionToggle.isOn)
             {
@@ -127,27 +126,27 @@ namespace Scenes.Login
 
         public void LoginTaken()
         {
-            
+            Debug.Log("Login taken");
         }
 
         public void PseudoTaken()
         {
-            
+            Debug.Log("Pseudo taken");
         }
 
         public void InvalidPassword()
         {
-            
+            Debug.Log("Invalid password");
         }
 
         public void InvalidEmail()
         {
-            
+            Debug.Log("Invalid email");
         }
         
         public void RegisterOk()
         {
-            
+            Debug.Log("Registered");
         }
     }
 }

@@ -125,6 +125,9 @@ namespace World.Livings.Players
                 Core.GClient.SendPlayerFireProjectileMessage(character.Weapons[_currentWeaponId].TemplateId,
                     weapon.transform.position, weapon.transform.eulerAngles, _weaponRenderer.flipX);
             }
+
+            if (Input.GetMouseButtonDown(1))
+                NextWeapon();
         }
 
         private void MouseController()

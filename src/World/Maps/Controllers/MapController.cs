@@ -24,6 +24,7 @@ namespace World.Maps.Controllers
             var floorInfo = GetFloorTilemapInfo(floor);
             var spawnsInfo = GetSpawnsInfo();
             var mapInfo = id + "\n" + bounds + floorInfo + spawnsInfo;
+            System.IO.File.WriteAllText(path, mapInfo);
         }
 
         private string GetFloorTilemapInfo(Tilemap map) {
