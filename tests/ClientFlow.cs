@@ -255,10 +255,10 @@ namespace Tests
 
             var creature = Object.Instantiate(Core.Graphics.Creatures.CreaturePrefab, new Vector3(0, -5, -2), default).AddComponent<CreatureController>();
             Frames(1);
-            creature.SetAction(new CreatureAction(new RealPosition(0, -5), new CardinalDirection(1, 0), 2, 100));
+            creature.SetAction(new CreatureAction(new RealPosition(0, -5), new CardinalDirection(1, 0), 2, 500));
             Frames(1);
             Assert.Equal(new Vector2(2, 0), creature.GetComponent<Rigidbody2D>().velocity);
-            Thread.Sleep(150);
+            Thread.Sleep(600);
             Frames(1);
             Assert.Equal(Vector2.zero, creature.GetComponent<Rigidbody2D>().velocity);
             Object.Destroy(creature.gameObject);
