@@ -16,7 +16,8 @@ namespace Networking.Login
         {
             // Runs on a thread-pool thread, so every Parse* callback below runs off the Unity main
             // thread.
-            Task.Run(() => Run(new LoginMessageHandler(this), Environment.GetEnvironmentVariable("LOGIN_HOST") ?? Hostname, Port));
+            Task.Run(() => Run(new LoginMessageHandler(this),
+                Environment.GetEnvironmentVariable("LOGIN_HOST") ?? Hostname, Port));
         }
 
         #region Outgoing
