@@ -260,7 +260,10 @@ namespace Server
         protected override string Name => "game";
         protected override string Describe(ushort id) => ((GameMessageId) id).ToString();
 
-        private CharacterBaseInfo BaseInfo => new(_character.Id, _character.Name, _character.Job.Id, _character.Level);
+        private CharacterBaseInfo BaseInfo => Info(_character);
+
+        private static CharacterBaseInfo Info(Character character) =>
+            new(character.Id, character.Name, character.Job.Id, character.Level);
 
         protected override void Handle(ushort id, byte[] content)
         {
@@ -276,7 +279,7 @@ namespace Server
                     }
                     _account = account;
                     Send(new JobsListMessage(State.Jobs));
-                    Send(new CharactersListMessage(account.Characters.Select(c => new CharacterBaseInfo(c.Id, c.Name, c.Job.Id, c.Level)).ToList()));
+                    Send(new CharactersListMessage(account.Characters.Select(Info).ToList()));
                     break;
 
                 case GameMessageId.CharacterCreation:
