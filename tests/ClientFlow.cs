@@ -239,8 +239,20 @@ namespace Tests
                 Assert.Equal("Dave", other.transform.GetChild(0).GetChild(0).GetComponent<Text>().text);
                 dave.Send(new PlayerStartMovementMessage(new CharacterMovement(new CardinalDirection(-1, 0), new RealPosition(-2, -2), 10)));
                 Until(() => other.transform.position.x < -2.5f, "its move");
+                // Its shot hits a creature here, but only its own client reports the hit.
+                var creature = Object.Instantiate(Core.Graphics.Creatures.CreaturePrefab, new Vector3(-2, -5, -2), default);
+                creature.AddComponent<CreatureController>().creature = Find<CreatureController>().creature;
+                var hits = Output.Count("game received PlayerProjectileHit");
                 dave.Send(new PlayerFireProjectileMessage(2, new RealPosition(-2, -3), new RealAngle(0, 0, 180), false));
-                Until(() => Find<ProjectileController>() != null, "its shot");
+                ProjectileController shot = null;
+                Until(() => (shot = Find<ProjectileController>()) != null, "its shot");
+                Frames(30);
+                Object.Destroy(creature);
+                Assert.False(shot);
+                var shots = Output.Count("game received PlayerFireProjectile");
+                Step("aim 0 5", "mouse 0");
+                Until(() => Output.Count("game received PlayerFireProjectile") == shots + 1, "a later message of ours");
+                Assert.Equal(hits, Output.Count("game received PlayerProjectileHit"));
             }
             Until(() => !other, "its leaving");
             Assert.DoesNotContain("KeyNotFoundException", Output.All);

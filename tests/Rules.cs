@@ -104,11 +104,11 @@ namespace Tests
         }
 
         [Fact]
-        public void MapCellsConvertAsTheirCommentsSay()
+        public void MapCellsConvertToTheirCentresAndBack()
         {
-            Assert.Equal(new Vector2Int(2, 0), Map.WorldToCellPosition(new Vector2(3.7f, 0.2f)));
-            Assert.Equal(new Vector2Int(3, 4), Map.WorldToCellPosition(new Vector2(-2.5f, 5)));
             Assert.Equal(new Vector2(2.5f, 3.5f), Map.CellToWorldPosition(new Vector2Int(2, 3)));
+            foreach (var cell in new[] { new Vector2Int(0, 1), new Vector2Int(2, 3) })
+                Assert.Equal(cell, Map.WorldToCellPosition(Map.CellToWorldPosition(cell)));
         }
 
         [Fact]

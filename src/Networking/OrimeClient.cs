@@ -8,7 +8,7 @@ namespace Networking
 {
     /// <summary>
     /// Runs a blocking read loop on a worker thread and reconnects after each read returns, until
-    /// CloseClient is called.
+    /// CloseClient is called or a connect fails.
     /// </summary>
     public abstract class OrimeClient
     {
@@ -49,12 +49,14 @@ namespace Networking
                     // On the first pass _socket is null; the exception this raises is caught and
                     // printed inside CloseSocket.
                     CloseSocket();
-                    Bind(host, port);
+                    // A failed connect, or a CloseClient that came before it, ends the loop.
+                    if (!Bind(host, port) || !_running) break;
 
                     // Blocks until the connection ends; the loop then reconnects, unless
                     // CloseClient has cleared _running.
                     messageHandler.ReadMessage(_socket);
                 }
+                CloseSocket();
             }
             catch (Exception e)
             {

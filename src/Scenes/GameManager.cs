@@ -1,4 +1,5 @@
 using Models.World.Maps.Events;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using UnityEngine;
 using World.Livings.Creatures.Controllers;
@@ -62,8 +63,8 @@ namespace Scenes
         {
             if (_gameManager != null)
             {
-                // Called from the network thread, while Update dequeues on the main thread; the
-                // Queue itself has no locking.
+                // Called from the network thread, while Update dequeues on the main thread, so the
+                // queue is a concurrent one.
                 _gameManager.events.Enqueue(mapEvent);
             }
         }
@@ -133,7 +134,7 @@ namespace Scenes
         /// </summary>
         public class GameManager : MonoBehaviour
         {
-            public Queue<IMapEvent> events = new Queue<IMapEvent>();
+            public ConcurrentQueue<IMapEvent> events = new ConcurrentQueue<IMapEvent>();
             private Dictionary<int, OtherPlayerController> _otherPlayerControllers = new Dictionary<int, OtherPlayerController>();
             private Dictionary<int, CreatureController> _creatures = new Dictionary<int, CreatureController>();
             private GameObject _player;
@@ -154,9 +155,8 @@ namespace Scenes
                 {
                     // Only one event is handled per frame, so a burst of events is applied over
                     // several frames in arrival order.
-                    if (events.Count <= 0) return;
+                    if (!events.TryDequeue(out var evt)) return;
 
-                    var evt = events.Dequeue();
                     switch (evt)
                     {
                         case PlayerSpawnEvent playerSpawn:

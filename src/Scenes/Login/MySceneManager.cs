@@ -35,6 +35,9 @@ namespace Scenes.Login
         {
             if (_needLoadScene)
             {
+                // Cleared before SceneToLoad is read, so a request arriving during the switch is
+                // carried out on the next Update.
+                _needLoadScene = false;
                 switch (SceneToLoad)
                 {
                     case ScenesManager.OrimeScene.NoScene:
@@ -56,10 +59,6 @@ namespace Scenes.Login
                     default:
                         throw new System.ArgumentOutOfRangeException();
                 }
-
-                // Cleared only after the switch is issued, so a request arriving during the switch
-                // is lost.
-                _needLoadScene = false;
             }
         }
     }

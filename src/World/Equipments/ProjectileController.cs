@@ -54,11 +54,14 @@ namespace World.Equipments
 
         private void OnTriggerEnter2D(Collider2D other)
         {
-            // Enemy-tagged objects must carry a CreatureController. The hit goes to the server,
-            // and the projectile is removed.
+            // Enemy-tagged objects must carry a CreatureController. Only the shooter's own client
+            // sends the hit to the server; the projectile is removed on every client.
             if (!other.gameObject.CompareTag("Enemy")) return;
-            var creature = other.gameObject.GetComponent<CreatureController>();
-            Core.GClient.SendPlayerProjectileHitMessage(creature.creature.Id, creature.creature.SpawnId);
+            if (owned)
+            {
+                var creature = other.gameObject.GetComponent<CreatureController>();
+                Core.GClient.SendPlayerProjectileHitMessage(creature.creature.Id, creature.creature.SpawnId);
+            }
             DestroyProjectile();
         }
     }

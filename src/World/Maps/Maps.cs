@@ -21,11 +21,11 @@ namespace World.Maps  {
         }
 
         /// <summary>
-        /// Shifts by one and takes the absolute value before truncating. For example (3.7, 0.2)
-        /// gives (2, 0), and (-2.5, 5) gives (3, 4).
+        /// Returns the cell that holds the position, the inverse of CellToWorldPosition. For
+        /// example (3.7, 0.2) gives (3, 0), and (-2.5, 5) gives (-3, 5).
         /// </summary>
         public static Vector2Int WorldToCellPosition(Vector2 worldPosition) {
-            return new Vector2Int((int) System.Math.Abs(worldPosition.x - 1), (int) System.Math.Abs(worldPosition.y - 1));
+            return new Vector2Int((int) System.Math.Floor(worldPosition.x), (int) System.Math.Floor(worldPosition.y));
         }
 
         /// <summary>

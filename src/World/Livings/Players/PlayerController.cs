@@ -117,6 +117,7 @@ namespace World.Livings.Players
                 // The projectile copies the weapon's current position, rotation and flip, and the
                 // server gets those same values.
                 var weapon = Instantiate(_weaponPhysical, transform);
+                weapon.GetComponent<ProjectileController>().owned = true;
                 weapon.transform.position = _weapon.position;
                 weapon.transform.eulerAngles = _weapon.eulerAngles;
                 weapon.GetComponent<SpriteRenderer>().flipX = _weaponRenderer.flipX;
