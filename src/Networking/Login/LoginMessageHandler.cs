@@ -2,6 +2,7 @@ using Models.Messages;
 using Models.Messages.Login.GameServerSelection;
 using Models.Messages.Login.Login;
 using Models.Messages.Login.Registration;
+using Models.Messages.MessageTypes;
 using UnityEngine;
 
 namespace Networking.Login
@@ -16,7 +17,8 @@ namespace Networking.Login
         }
 
         /// <summary>
-        /// Message ids 2, 4, 9 and 11 are handled; any other id is logged and ignored.
+        /// The login and registration responses, the game server list and the authorization key are
+        /// handled; any other id is logged and ignored.
         /// </summary>
         protected override void ParseMessage(ushort id, byte[] content)
         {
@@ -24,24 +26,20 @@ namespace Networking.Login
 
             switch (id)
             {
-                case 2:
-                    var lrm = new LoginResponseMessage(content);
-                    _client.ParseLoginResponseMessage(lrm);
+                case (ushort) LoginMessageId.LoginResponse:
+                    _client.ParseLoginResponseMessage(new LoginResponseMessage(content));
                     break;
 
-                case 4:
-                    var rrm = new RegistrationResponseMessage(content);
-                    _client.ParseRegistrationResponseMessage(rrm);
+                case (ushort) LoginMessageId.RegistrationResponse:
+                    _client.ParseRegistrationResponseMessage(new RegistrationResponseMessage(content));
                     break;
 
-                case 9:
-                    var gslm = new GameServerListMessage(content);
-                    _client.ParseGameServerListMessage(gslm);
+                case (ushort) LoginMessageId.GameServerList:
+                    _client.ParseGameServerListMessage(new GameServerListMessage(content));
                     break;
 
-                case 11:
-                    var akm = new AuthorizationKeyMessage(content);
-                    _client.ParseAuthorizationKeyMessage(akm);
+                case (ushort) LoginMessageId.AuthorizationKey:
+                    _client.ParseAuthorizationKeyMessage(new AuthorizationKeyMessage(content));
                     break;
             }
         }
