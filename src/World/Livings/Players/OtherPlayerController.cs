@@ -64,7 +64,7 @@ namespace World.Livings.Players
         /// </summary>
         public void SetMovement(RealPosition start, CardinalDirection direction, int speed)
         {
-            _rigidBody.position = (Vector2) Core.Utils.RealPositionToVector3(start, -2);
+            _rigidBody.position = Core.Utils.RealPositionToVector3(start, -2);
             var lastVel = _rigidBody.velocity;
             // The speed parameter is ignored here. The velocity uses the speed field on this
             // component.

@@ -252,7 +252,6 @@ namespace World.Livings.Players
 
         private void BounceBack(Vector3 direction)
         {
-            var dir = new Vector2(direction.x, direction.y);
             // Impulse strength grows with the distance between the two centres, because the
             // direction vector is not normalized.
             _rigidBody.AddForce(direction * 20, ForceMode2D.Impulse);

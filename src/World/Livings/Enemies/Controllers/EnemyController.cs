@@ -41,9 +41,9 @@ namespace World.Livings.Enemies.Controllers
             // and 4 have no horizontal part.
             var random = Utils.RandomGenerator.Rand.Next(0, 8);
             var up = random is 0 or 1 or 7;
-            var upd = !up && random is 3 or 4 or 5;
+            var down = !up && random is 3 or 4 or 5;
             var right = random is 5 or 6 or 7;
-            var rightd = !right && random is 1 or 2 or 3;
+            var left = !right && random is 1 or 2 or 3;
 
             // Next's upper bound is exclusive, so forces are 5 to 9 and the move lasts 25 to 74
             // physics steps.
@@ -56,7 +56,7 @@ namespace World.Livings.Enemies.Controllers
             if (up)
             {
                 _up = 1;
-            } else if (upd)
+            } else if (down)
             {
                 _up = -1;
             }
@@ -64,7 +64,7 @@ namespace World.Livings.Enemies.Controllers
             {
                 _right = 1;
                 SetFlipX(false);
-            } else if (rightd)
+            } else if (left)
             {
                 SetFlipX(true);
                 _right = -1;
@@ -86,7 +86,6 @@ namespace World.Livings.Enemies.Controllers
 
         private void BounceBack(Vector3 direction)
         {
-            var dir = new Vector2(direction.x, direction.y);
             _rigidBody.AddForce(direction * 10, ForceMode2D.Impulse);
         }
 
