@@ -116,15 +116,15 @@ namespace World.Livings.Players
             {
                 // The projectile copies the weapon's current position, rotation and flip, and the
                 // server gets those same values.
-                var weapon = Instantiate(_weaponPhysical, transform);
-                weapon.GetComponent<ProjectileController>().owned = true;
-                weapon.transform.position = _weapon.position;
-                weapon.transform.eulerAngles = _weapon.eulerAngles;
-                weapon.GetComponent<SpriteRenderer>().flipX = _weaponRenderer.flipX;
-                weapon.SetActive(true);
+                var projectile = Instantiate(_weaponPhysical, transform);
+                projectile.GetComponent<ProjectileController>().owned = true;
+                projectile.transform.position = _weapon.position;
+                projectile.transform.eulerAngles = _weapon.eulerAngles;
+                projectile.GetComponent<SpriteRenderer>().flipX = _weaponRenderer.flipX;
+                projectile.SetActive(true);
                 
                 Core.GClient.SendPlayerFireProjectileMessage(character.Weapons[_currentWeaponId].TemplateId,
-                    weapon.transform.position, weapon.transform.eulerAngles, _weaponRenderer.flipX);
+                    projectile.transform.position, projectile.transform.eulerAngles, _weaponRenderer.flipX);
             }
 
             if (Input.GetMouseButtonDown(1))

@@ -19,15 +19,15 @@ namespace World.Maps.GraphicResources
 
         private static void LoadTilesSprites()
         {
-            var tilesInfos = Resources.LoadAll<UnityEngine.Tilemaps.Tile>(MapsFolder + TilesFolder);
-            foreach (UnityEngine.Tilemaps.Tile tileInfos in tilesInfos)
+            var tiles = Resources.LoadAll<UnityEngine.Tilemaps.Tile>(MapsFolder + TilesFolder);
+            foreach (var tile in tiles)
             {
                 // Tile asset names must contain an underscore with an integer after the first one.
                 // Otherwise Parse or the index throws.
-                int gid = int.Parse(tileInfos.name.Split('_')[1]);
+                int gid = int.Parse(tile.name.Split('_')[1]);
                 // Add throws on a duplicate id, so two tiles with the same number stop the
                 // loading.
-                Tiles.Add(gid, tileInfos);
+                Tiles.Add(gid, tile);
             }
         }
     }
